@@ -112,6 +112,7 @@ namespace WBIOSMEUpdate
             try
             {
                 NetworkInterface[] Devices = NetworkInterface.GetAllNetworkInterfaces();
+                string RunPath = path;
 
                 foreach (NetworkInterface ni in Devices)
                 {
@@ -126,19 +127,18 @@ namespace WBIOSMEUpdate
                             Console.WriteLine(ni.Description + ":" + ni.GetPhysicalAddress().ToString());
                             if (LAN_Device_Name.Contains("realtek"))
                             {
-                                // This appends to the shared static path, so the later Run_bat
-                                // call uses the extended value.
-                                path = path + "\\Realtek\\" + FileName;
+                                // If several adapters match, the last one listed decides the folder.
+                                RunPath = path + "\\Realtek\\" + FileName;
                             }
                             if (LAN_Device_Name.Contains("intel"))
                             {
-                                path = path + "\\Intel\\" + FileName;
+                                RunPath = path + "\\Intel\\" + FileName;
                             }
                         }
                     }
 
                 }
-                Run_bat(path);
+                Run_bat(RunPath);
             }
             catch
             {

@@ -46,6 +46,8 @@ expect "l: a Realtek adapter starts Realtek's script; wireless left out" Realtek
 lan intel0 bluetooth0
 expect "l: an Intel adapter starts Intel's script; bluetooth left out" Intel \
     +'^intel0:020000000001$' -bluetooth0
+lan realtek0 realtek1
+expect "l: two Realtek ports start Realtek's script once" Realtek +'^realtek0:' +'^realtek1:'
 lan eth0 eth1
 expect "l: an adapter of neither vendor starts nothing" "" +'^eth0:' +'Run ERROR'
 MONO_IOMAP=all mono "$EXE" l > out 2>&1
